@@ -276,6 +276,9 @@ namespace PrintPDF.Impression
 				{
 					wPrintDocument.PrinterSettings.PrinterName = wImprimante;
 				}
+				// Mono throws this for a printer that it doesn't know, once the name is taken; as on
+				// .NET, Print() below then fails and the job goes to the default printer.
+				catch (NullReferenceException) { }
 				catch (Exception ex)
 				{
 					wIndexerrorOccurence = 12;
