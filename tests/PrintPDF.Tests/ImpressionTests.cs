@@ -57,7 +57,10 @@ namespace PrintPDF.Tests
 		{
 			string wChemin = Path.Combine(csSortie, vFile + ".ps");
 			for (int i = 0; i < vSecondes * 10; i++, Thread.Sleep(100))
-				if (File.Exists(wChemin) && File.ReadAllText(wChemin).Contains("%%EOF")) return File.ReadAllText(wChemin);
+			{
+				string wTexte = File.Exists(wChemin) ? File.ReadAllText(wChemin) : string.Empty;
+				if (wTexte.Contains("%%EOF")) return wTexte;
+			}
 			return null;
 		}
 
