@@ -96,8 +96,9 @@ namespace PrintPDF.Impression
 					foreach (string file in new List<string>(wwListeFichierNonDeplaces)) { Archive(file); }
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				FormCommune.AfficheErreur("ListeFichierEtLanceImpression", ex);
 			}
 		}
 
@@ -154,18 +155,26 @@ namespace PrintPDF.Impression
 				//Lancement de l'impression
 				using (ProcessusImpression wImpression = new ProcessusImpression())
 				{
-					ResultatImpression resultImpression = wImpression.Imprime(vFileName, wImprimante);
-					// Files that could not be moved are remembered so they are not printed again
-					// and are archived on later passes.
-					if (!resultImpression.Deplace)
+					// The name leaves the in-progress list even when printing throws, or no later
+					// job would start.
+					try
+					{
+						ResultatImpression resultImpression = wImpression.Imprime(vFileName, wImprimante);
+						// Files that could not be moved are remembered so they are not printed again
+						// and are archived on later passes.
+						if (!resultImpression.Deplace)
+						{
+							mutex.WaitOne();
+							wwListeFichierNonDeplaces.Add(resultImpression.NomFichier);
+							mutex.ReleaseMutex();
+						}
+					}
+					finally
 					{
 						mutex.WaitOne();
-						wwListeFichierNonDeplaces.Add(resultImpression.NomFichier);
+						wwListeFichierEnImpression.Remove(vFileName);
 						mutex.ReleaseMutex();
 					}
-					mutex.WaitOne();
-					wwListeFichierEnImpression.Remove(resultImpression.NomFichier);
-					mutex.ReleaseMutex();
 				}
 			}
 		}

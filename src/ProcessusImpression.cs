@@ -413,8 +413,13 @@ namespace PrintPDF.Impression
 				{
 					// When printing fails on a chosen printer, the job is tried again once on the
 					// default printer; the default printer is not retried, so this cannot loop.
+					// The retry opens the file again, so this run's reader and document are
+					// released first.
 					if (wImprimante != new PrintDocument().PrinterSettings.PrinterName)
+					{
+						Dispose();
 						Imprime(vFichier, new PrintDocument().PrinterSettings.PrinterName);
+					}
 					else
 					{
 						MessageBox.Show("Le fichier " + vFichier + " n'a pas été imprimé ; veuillez relancer l'impression."+Environment.NewLine+Environment.NewLine
@@ -430,8 +435,10 @@ namespace PrintPDF.Impression
 				}
 				finally
 				{
-					// wlResidentCrash is always true here, so the file is archived or deleted
-					// after every print attempt, whether it succeeded or failed.
+					// The reader and the document hold the file open: they are released before
+					// it is moved. wlResidentCrash is always true here, so the file is archived
+					// or deleted after every print attempt, whether it succeeded or failed.
+					Dispose();
 					if (wlResidentCrash)
 						wlDeplace = DeplaceFichierApresImpression(wRepertoire, vFichier);
 				}
@@ -440,8 +447,10 @@ namespace PrintPDF.Impression
 				wPrintDocument.Dispose();
 
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				FormCommune.AfficheErreur("ImpressionDirect", new Exception("Erreur d'impression du fichier " + vFichier
+								+ ". Détail de l'erreur : " + ex.Message), wIndexerrorOccurence);
 			}
 
 			return new ResultatImpression() { NomFichier = vFichier, Deplace = wlDeplace };
@@ -541,9 +550,9 @@ namespace PrintPDF.Impression
 				ptop *= 72;
 
 				// Left of imageable area in points
-				if (pleft > ev.PageSettings.PrintableArea.X)
+				if (pleft > ev.PageSettings.PrintableArea.X * 72 / 100)
 				{
-					pleft = ev.PageSettings.PrintableArea.X;
+					pleft = ev.PageSettings.PrintableArea.X * 72 / 100;
 				}
 				else if (pleft < 0)
 				{
@@ -551,15 +560,15 @@ namespace PrintPDF.Impression
 				}
 
 				// Right of imageable area in points
-				if (pright > ev.PageSettings.PrintableArea.Width)
+				if (pright > ev.PageSettings.PrintableArea.Width * 72 / 100)
 				{
-					pright = ev.PageSettings.PrintableArea.Width;
+					pright = ev.PageSettings.PrintableArea.Width * 72 / 100;
 				}
 
 				// Top of imageable area in points
-				if (ptop > ev.PageSettings.PrintableArea.Y)
+				if (ptop > ev.PageSettings.PrintableArea.Y * 72 / 100)
 				{
-					ptop = ev.PageSettings.PrintableArea.Y;
+					ptop = ev.PageSettings.PrintableArea.Y * 72 / 100;
 				}
 				else if (ptop <= 0)
 				{
@@ -567,9 +576,9 @@ namespace PrintPDF.Impression
 				}
 
 				// Bottom of imageable area in points
-				if (pbottom > ev.PageSettings.PrintableArea.Height)
+				if (pbottom > ev.PageSettings.PrintableArea.Height * 72 / 100)
 				{
-					pbottom = ev.PageSettings.PrintableArea.Height;
+					pbottom = ev.PageSettings.PrintableArea.Height * 72 / 100;
 				}
 
 				using (OctavePDFRect clipRect = new OctavePDFRect(pleft, pbottom, pright, ptop))

@@ -93,6 +93,12 @@ namespace PrintPDF.Tests
 			Assert.Contains("/ImageType", wPs);
 			Assert.Equal(new[] { "Devis 12!Bureau!0920102.pof" }, Directory.GetFiles(FormCommune.csDossierArchivePof).Select(Path.GetFileName));
 			Assert.Empty(Directory.GetFiles(FormCommune.csDossierOctaveVersLocalEnCoursPof));
+
+			// Un PDF illisible n'est pas imprimé, et l'erreur est écrite dans la trace.
+			File.Delete(Trace.csFichierTrace);
+			Depose("Casse!Bureau!91001.pof", "pas un pdf");
+			Impression.Impression.Singleton.Start();
+			Assert.Contains("Erreur d'impression du fichier Casse!Bureau!91001.pof", File.ReadAllText(Trace.csFichierTrace));
 		}
 
 		[Fact]
