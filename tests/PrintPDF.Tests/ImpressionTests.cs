@@ -94,7 +94,7 @@ namespace PrintPDF.Tests
 			Assert.Equal(new[] { "Devis 12!Bureau!0920102.pof" }, Directory.GetFiles(FormCommune.csDossierArchivePof).Select(Path.GetFileName));
 			Assert.Empty(Directory.GetFiles(FormCommune.csDossierOctaveVersLocalEnCoursPof));
 
-			// Un PDF illisible n'est pas imprimé, et l'erreur est écrite dans la trace.
+			// Un PDF illisible : l'erreur, avec le nom du fichier, est écrite dans la trace.
 			File.Delete(Trace.csFichierTrace);
 			Depose("Casse!Bureau!91001.pof", "pas un pdf");
 			Impression.Impression.Singleton.Start();
