@@ -86,7 +86,7 @@ namespace PrintPDF.Impression
 
 				if (wListfile.Count > 0)
 				{
-					foreach (string wFileName in new List<string>(wListfile))
+					foreach (string wFileName in wListfile)
 					{
 						LanceImpression(wFileName);
 					}
@@ -105,8 +105,8 @@ namespace PrintPDF.Impression
 		private List<string> GetListeFichier(string vChemin)
 		{
 			List<string> wReturn = new List<string>();
-			foreach (FileInfo wFileinfoMonTour in new DirectoryInfo(vChemin).GetFiles())
-				wReturn.Add(wFileinfoMonTour.Name);
+			foreach (FileInfo wFileInfo in new DirectoryInfo(vChemin).GetFiles())
+				wReturn.Add(wFileInfo.Name);
 			return wReturn;
 		}
 
@@ -141,16 +141,13 @@ namespace PrintPDF.Impression
 					// file name.
 					if (vFileName.Split('!')[1].StartsWith("FAX", StringComparison.InvariantCultureIgnoreCase))
 					{
-						string wEmail = vFileName.Split('!')[1];
-						if (wEmail.Length > "FAX;".Length) wEmail = wEmail.Split(';')[1];
-						System.Windows.Forms.Clipboard.SetText(wEmail, System.Windows.Forms.TextDataFormat.Text);
+						string wNumeroFax = vFileName.Split('!')[1];
+						if (wNumeroFax.Length > "FAX;".Length) wNumeroFax = wNumeroFax.Split(';')[1];
+						System.Windows.Forms.Clipboard.SetText(wNumeroFax, System.Windows.Forms.TextDataFormat.Text);
 						wImprimante = ConfigurationResident.ConfigResident.Fax.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries)[0];
 					}
 				}
-				catch (Exception env_ex)
-				{
-					env_ex.ToString();
-				}
+				catch { }
 
 				//Lancement de l'impression
 				using (ProcessusImpression wImpression = new ProcessusImpression())
@@ -187,7 +184,7 @@ namespace PrintPDF.Impression
 
 			ResultatImpression wResultatProcessus = new ResultatImpression();
 			wResultatProcessus.NomFichier = vNomFichier;
-			//Lancement du déplacement after print
+			//Lancement du déplacement après impression
 			using (ProcessusImpression wImpression = new ProcessusImpression())
 			{
 				wResultatProcessus.Deplace = wImpression.DeplaceFichierApresImpression(wRepertoire, vNomFichier);
