@@ -11,7 +11,8 @@ using OctavePDFNet;
 using System.Windows.Forms;
 
 namespace PrintPDF.Impression
-{ internal class ProcessusImpression : IDisposable
+{
+	internal class ProcessusImpression : IDisposable
 	{
 		#region Variables
 
@@ -150,7 +151,7 @@ namespace PrintPDF.Impression
 					int wSensImpression = wTaillepapier + 2;
 					int wBacPapier = wSensImpression + 1;
 					int wImpressionRectoVerso = wBacPapier + 2;
-					int wCoptieStartIndex = wImpressionRectoVerso + 1;
+					int wCopiesStartIndex = wImpressionRectoVerso + 1;
 
 					// A span longer than six characters uses the wide layout: 2-digit paper size,
 					// 1-digit orientation, 2-digit tray, 1-digit duplex, then copies. For example
@@ -164,7 +165,7 @@ namespace PrintPDF.Impression
 						try { wOrientation = Convert.ToInt32(vFichier.Substring(wSensImpression, 1)); } catch { }
 						try { wPageBac = Convert.ToInt16(vFichier.Substring(wBacPapier, 2)); } catch { }
 						try { wImpressionRecto = Convert.ToInt32(vFichier.Substring(wImpressionRectoVerso, 1)); } catch { }
-						try { wCopies = Convert.ToInt16(vFichier.Substring(wCoptieStartIndex, wIndice2 - wCoptieStartIndex)); } catch { }
+						try { wCopies = Convert.ToInt16(vFichier.Substring(wCopiesStartIndex, wIndice2 - wCopiesStartIndex)); } catch { }
 					}
 					else
 					{
@@ -172,13 +173,13 @@ namespace PrintPDF.Impression
 						wSensImpression = wTaillepapier + 1;
 						wBacPapier = wSensImpression + 1;
 						wImpressionRectoVerso = wBacPapier + 1;
-						wCoptieStartIndex = wImpressionRectoVerso + 1;
+						wCopiesStartIndex = wImpressionRectoVerso + 1;
 
 						try { wPaperSize = Convert.ToInt16(vFichier.Substring(wTaillepapier, 1)); } catch { }
 						try { wOrientation = Convert.ToInt32(vFichier.Substring(wSensImpression, 1)); } catch { }
 						try { wPageBac = Convert.ToInt16(vFichier.Substring(wBacPapier, 1)); } catch { }
 						try { wImpressionRecto = Convert.ToInt32(vFichier.Substring(wImpressionRectoVerso, 1)); } catch { }
-						try { wCopies = Convert.ToInt16(vFichier.Substring(wCoptieStartIndex, wIndice2 - wCoptieStartIndex)); } catch { }
+						try { wCopies = Convert.ToInt16(vFichier.Substring(wCopiesStartIndex, wIndice2 - wCopiesStartIndex)); } catch { }
 					}
 				}
 				else
@@ -224,19 +225,19 @@ namespace PrintPDF.Impression
 					wIndexerrorOccurence = 2;
 
 					string wResourcesPath = "Resources";
-					bool wListInit = false;
+					bool wlResourcesPathInit = false;
 					// The resource folder is searched upward, up to 7 levels of "../", until the
 					// library accepts it.
-					for (int nTry = 0; !wListInit && nTry < 7; nTry++)
+					for (int nTry = 0; !wlResourcesPathInit && nTry < 7; nTry++)
 					{
 						wIndexerrorOccurence = 3;
-						wListInit = PDFTron.PDFNet_SetResourcesPath(wResourcesPath);
-						if (!wListInit) wResourcesPath = "../" + wResourcesPath;
+						wlResourcesPathInit = PDFTron.PDFNet_SetResourcesPath(wResourcesPath);
+						if (!wlResourcesPathInit) wResourcesPath = "../" + wResourcesPath;
 					}
 
 					wIndexerrorOccurence = 4;
 
-					if (!wListInit)
+					if (!wlResourcesPathInit)
 						wIndexerrorOccurence = 6;
 
 					#endregion
@@ -318,27 +319,27 @@ namespace PrintPDF.Impression
 					// size.
 					if (wPaperSize != 0)
 					{
-						if (wPaperSize == 8)
+						if ((PaperKind)wPaperSize == PaperKind.A3)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("A3", 1169, 1654);
 						}
-						else if (wPaperSize == 9)
+						else if ((PaperKind)wPaperSize == PaperKind.A4)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("A4", 827, 1169);
 						}
-						else if (wPaperSize == 10)
+						else if ((PaperKind)wPaperSize == PaperKind.A4Small)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("A4Small", 827, 1169);
 						}
-						else if (wPaperSize == 11)
+						else if ((PaperKind)wPaperSize == PaperKind.A5)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("A5", 585, 827);
 						}
-						else if (wPaperSize == 12)
+						else if ((PaperKind)wPaperSize == PaperKind.B4)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("B4", 984, 1390);
 						}
-						else if (wPaperSize == 13)
+						else if ((PaperKind)wPaperSize == PaperKind.B5)
 						{
 							wPrintDocument.DefaultPageSettings.PaperSize = new PaperSize("B5", 693, 984);
 						}
@@ -510,7 +511,7 @@ namespace PrintPDF.Impression
 				wIndexerrorOccurence = 0;
 				Graphics g = ev.Graphics;
 				
-				//Requis pour eviter de passer par page.bound et d°estructer l'image
+				//Requis pour eviter de passer par page.bound et déstructurer l'image
 				g.PageUnit = GraphicsUnit.Inch;
 
 				wIndexerrorOccurence = 1;
